@@ -1,0 +1,53 @@
+using System.Data;
+using System.Web;
+using System.Web.Services;
+using System.Web.Security;
+using System.Data.SqlClient;
+using System.Data.OleDb;
+using System.ComponentModel;
+
+namespace cabbywsapp
+{
+	[WebService(Namespace = "cabbyview")]
+	[WebServiceBinding(ConformsTo = WsiProfiles.BasicProfile1_1)]
+	[ToolboxItem(false)]
+    public class dbExecution
+
+    {
+        public static string cvDB = "Data Source=192.168.0.7,1433;Network Library=DBMSSOCN;Initial Catalog=cabbyviewDB;User Id=cabbyview; Password=<password>;";
+        public dbExecution()
+        {
+        }
+
+        public static DataSet cvQuery(string strQuery)
+		{
+			DataSet recordset = new DataSet();
+			SqlCommand command = new SqlCommand();
+			using (SqlConnection sql_con = new SqlConnection(cvDB))
+			{
+				sql_con.Open();
+				SqlDataAdapter reader = new SqlDataAdapter(command);
+                reader.SelectCommand = new SqlCommand(strQuery, sql_con);
+				reader.Fill(recordset);
+			}
+			return recordset;
+		}
+
+        public static DataSet cvQuery(string strQuery, params SqlParameter[] parameters)
+		{
+			DataSet recordset = new DataSet();
+			using (SqlConnection sql_con = new SqlConnection(cvDB))
+			{
+				sql_con.Open();
+				SqlDataAdapter reader = new SqlDataAdapter();
+                reader.SelectCommand = new SqlCommand(strQuery, sql_con);
+                if (parameters != null)
+                {
+                    reader.SelectCommand.Parameters.AddRange(parameters);
+                }
+				reader.Fill(recordset);
+			}
+			return recordset;
+		}
+    }
+}
