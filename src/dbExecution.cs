@@ -14,7 +14,7 @@ namespace cabbywsapp
     public class dbExecution
 
     {
-        public static string cvDB = "Data Source=192.168.0.7,1433;Network Library=DBMSSOCN;Initial Catalog=cabbyviewDB;User Id=cabbyview; Password=<password>;";
+        public static string cvDB = System.Configuration.ConfigurationManager.ConnectionStrings["cvDB"].ConnectionString;
         public dbExecution()
         {
         }
