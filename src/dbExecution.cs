@@ -22,11 +22,10 @@ namespace cabbywsapp
         public static DataSet cvQuery(string strQuery)
 		{
 			DataSet recordset = new DataSet();
-			SqlCommand command = new SqlCommand();
 			using (SqlConnection sql_con = new SqlConnection(cvDB))
 			{
 				sql_con.Open();
-				SqlDataAdapter reader = new SqlDataAdapter(command);
+				SqlDataAdapter reader = new SqlDataAdapter();
                 reader.SelectCommand = new SqlCommand(strQuery, sql_con);
 				reader.Fill(recordset);
 			}
