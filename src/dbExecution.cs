@@ -25,9 +25,9 @@ namespace cabbywsapp
 			using (SqlConnection sql_con = new SqlConnection(cvDB))
 			{
 				sql_con.Open();
-				SqlDataAdapter reader = new SqlDataAdapter();
-                reader.SelectCommand = new SqlCommand(strQuery, sql_con);
-				reader.Fill(recordset);
+				SqlDataAdapter adapter = new SqlDataAdapter();
+                adapter.SelectCommand = new SqlCommand(strQuery, sql_con);
+				adapter.Fill(recordset);
 			}
 			return recordset;
 		}
@@ -38,13 +38,13 @@ namespace cabbywsapp
 			using (SqlConnection sql_con = new SqlConnection(cvDB))
 			{
 				sql_con.Open();
-				SqlDataAdapter reader = new SqlDataAdapter();
-                reader.SelectCommand = new SqlCommand(strQuery, sql_con);
+				SqlDataAdapter adapter = new SqlDataAdapter();
+                adapter.SelectCommand = new SqlCommand(strQuery, sql_con);
                 if (parameters != null)
                 {
-                    reader.SelectCommand.Parameters.AddRange(parameters);
+                    adapter.SelectCommand.Parameters.AddRange(parameters);
                 }
-				reader.Fill(recordset);
+				adapter.Fill(recordset);
 			}
 			return recordset;
 		}
